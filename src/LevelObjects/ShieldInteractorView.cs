@@ -1,0 +1,7 @@
+namespace LevelObjects
+{
+    public class ShieldInteractorView : InteractorView
+    {
+        
+    }
+}

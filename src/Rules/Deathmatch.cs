@@ -1,0 +1,18 @@
+using MMO.Common.Components;
+using LevelObjects;
+using UnityEngine;
+
+namespace Rules
+{
+    public class Deathmatch : GameRules
+    {
+        protected override void Init()
+        {
+        }
+
+        protected override void OnUpdate()
+        {
+        }
+
+    }
+}
