@@ -5,10 +5,8 @@ using MMO.Common;
 using MMO.Common.NetData;
 using Core;
 using Utils;
-using MMO.Common.Components;
 using Utils.Joystick;
 using StaticData;
-using Assets.Game.Scripts.CoreDirty;
 
 namespace LevelObjects
 {

@@ -5,7 +5,6 @@ using MMO.Client.Unity.Reseption;
 using UnityEngine;
 using UnityEngine.UI;
 using Core;
-using Assets.Game.Scripts.CoreDirty;
 
 namespace Reseption
 {

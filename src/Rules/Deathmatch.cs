@@ -1,4 +1,3 @@
-using MMO.Common.Components;
 using LevelObjects;
 using UnityEngine;
 

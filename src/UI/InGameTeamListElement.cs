@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MMO.Client.Unity.Frame;
 using MMO.Client.Unity.Items;
 using StaticData;
 using MMO.Client.Unity;

@@ -6,11 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MMO.Client.Unity;
 using StaticData;
-using Sfs2X.Entities.Data;
 using Core;
-using PlayerInfo;
-using MMO.Client.Unity.Frame;
-using MMO.Client.Unity.Pkg;
 using SA.Common.Pattern;
 using MMO.Common.Operations;
 
@@ -333,7 +329,7 @@ namespace UI
 
 		IEnumerator CheckVersion()
 		{
-			WWW www = new WWW("http://203.0.113.10/rest/11/versionex.php?v=" + MMO.Common.Operations.Login.PROTOCOL_ID);
+			WWW www = new WWW(Reseption.RcClient.Instance.Settings.RestAddress + "/rest/11/versionex.php?v=" + MMO.Common.Operations.Login.PROTOCOL_ID);
 
 			while(www.isDone == false)
 			{
@@ -353,7 +349,7 @@ namespace UI
 
 		IEnumerator CheckMessage()
 		{
-			WWW www = new WWW("http://203.0.113.10/rest/11/message");
+			WWW www = new WWW(Reseption.RcClient.Instance.Settings.RestAddress + "/rest/11/message");
 
 			while(www.isDone == false)
 			{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MMO.Common.Modules.Item;
 using StaticData;
 
 namespace UI

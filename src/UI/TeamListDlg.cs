@@ -1,12 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using MMO.Client.Unity.Frame;
 using MMO.Client.Unity.Items;
 using StaticData;
-using PlayerInfo;
 using Core;
-using Fabric;
 
 namespace UI
 {

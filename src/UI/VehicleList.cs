@@ -2,16 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using StaticData;
-using Sfs2X.Entities.Data;
 using Core;
-using PlayerInfo;
 using MMO.Client.Unity;
-using MMO.Client.Unity.Frame;
-using MMO.Client.Unity.Core;
-using Mcs.Gs;
 using MMO.Client.Unity.Items;
 using MMO.Common.Operations;
-using Pressibles;
 
 namespace UI
 {
@@ -49,5 +43,37 @@ namespace UI
 
 		private List<VehicleListElement>		m_arList = new List<VehicleListElement>();
 		private AudioSource						m_audio;
+
+		void Start()
+		{
+			foreach(vehicle record in StaticDb.Instance.vehicle.Values)
+			{
+				VehicleListElement elem = Instantiate(m_elementPrefab) as VehicleListElement;
+				elem.transform.SetParent(m_content, false);
+				elem.Init(record, this);
+				elem.StartBtn.onClick.AddListener(() => Select(elem));
+				m_arList.Add(elem);
+				if(m_currentSelected == null && elem.IsActive)
+					Select(elem);
+			}
+			m_startBtn.onClick.AddListener(OnPressStart);
+		}
+
+		public void Select(VehicleListElement elem)
+		{
+			if(m_currentSelected != null)
+				m_currentSelected.SetSelected(false);
+			m_currentSelected = elem;
+			elem.SetSelected(true);
+			m_root.ShowVehicle(elem.Record);
+		}
+
+		public void OnPressStart()
+		{
+			if(m_currentSelected == null || !m_currentSelected.IsActive)
+				return;
+			Core.Game.Instance.SelectedVehicleId = m_currentSelected.Record.id.Value;
+			Application.LoadLevel("Game");
+		}
 	}
 }

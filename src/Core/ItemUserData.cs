@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Core
+{
+	public class ItemUserData
+	{
+		public Transform m_unityObject;
+	}
+}

@@ -1,0 +1,12 @@
+namespace LevelObjects
+{
+	public enum MoveMode
+	{
+		NONE,
+		RANDOM_WALK,
+		TREE,
+		STONE,
+		WATER_TOWER,
+		TRASH
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MMO.Client.Unity.Items
+{
+	public class ItemView : MonoBehaviour
+	{
+		public MMO.Client.Unity.Item Item { get; protected set; }
+	}
+}

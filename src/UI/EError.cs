@@ -1,0 +1,9 @@
+namespace UI
+{
+	public enum EError
+	{
+		OK,
+		GC_DISCONNECT,
+		PG_DISCONNECT
+	}
+}
