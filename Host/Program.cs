@@ -30,6 +30,15 @@ namespace Host
 			double fNext = s_clock.Elapsed.TotalSeconds;
 			while (!EngineHost.QuitRequested)
 			{
+				try
+				{
+					EngineHost.Step();
+				}
+				catch (Exception e)
+				{
+					UnityEngine.Debug.LogError(e.ToString());
+				}
+
 				string line;
 				bool bQuit = false;
 				while (!bQuit && Now() >= s_fWaitUntil && s_lines.TryDequeue(out line))
@@ -39,15 +48,6 @@ namespace Host
 				if (bQuit || (s_bEof && s_lines.IsEmpty && Now() >= s_fWaitUntil))
 				{
 					break;
-				}
-
-				try
-				{
-					EngineHost.Step();
-				}
-				catch (Exception e)
-				{
-					UnityEngine.Debug.LogError(e.ToString());
 				}
 
 				int iFps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
@@ -143,14 +143,20 @@ namespace Host
 			return true;
 		}
 
+		// NAME or NAME#N: the Nth scene object of that name
 		static GameObject Find(string name)
 		{
-			GameObject go = EngineHost.Find(name);
-			if (go == null)
+			int iSharp = name.LastIndexOf('#');
+			int iNth = iSharp > 0 ? int.Parse(name.Substring(iSharp + 1)) : 1;
+			string strName = iSharp > 0 ? name.Substring(0, iSharp) : name;
+			foreach (GameObject go in EngineHost.SceneObjects)
 			{
-				throw new ArgumentException("no object " + name);
+				if (go.name == strName && --iNth == 0)
+				{
+					return go;
+				}
 			}
-			return go;
+			throw new ArgumentException("no object " + name);
 		}
 
 		static PointerEventData Pointer()

@@ -125,14 +125,14 @@ namespace Host
 			screen.m_roleParams = view;
 			Fill(screen);
 
-			VehicleListElement e = Prefab(Ui<VehicleListElement>("VehicleListElement", null));
+			VehicleListElement e = Ui<VehicleListElement>("VehicleListElement", null);
 			e.m_viewPivot = Ui("viewPivot", Ui("view", e.transform).transform).transform;
 			e.m_startBtn = Ui<Button>("selectBtn", e.transform);
 			e.m_firstElement = Ui("firstElement", e.transform).transform;
 			e.m_endElement = Ui("endElement", e.transform).transform;
 
 			VehicleList list = Ui<VehicleList>("VehicleList", screen.transform);
-			list.m_elementPrefab = e;
+			list.m_elementPrefab = Prefab(e);
 			list.m_root = screen;
 			list.m_rect = Ui<ScrollRect>("scroll", list.transform);
 			list.m_content = Ui("content", list.m_rect.transform).transform as RectTransform;
@@ -188,9 +188,9 @@ namespace Host
 			team.m_group = team.gameObject.AddComponent<CanvasGroup>();
 			team.m_myTeamList = Ui("myTeam", team.transform).transform as RectTransform;
 			team.m_enamyTeamList = Ui("enemyTeam", team.transform).transform as RectTransform;
-			InGameTeamListElement row = Prefab(Ui<InGameTeamListElement>("TeamListRow", null));
+			InGameTeamListElement row = Ui<InGameTeamListElement>("TeamListRow", null);
 			Fill(row);
-			team.m_elementPref = row;
+			team.m_elementPref = Prefab(row);
 			dm.m_teamList = team;
 
 			Stick(canvas, "move", new Vector2(200, 200), false);

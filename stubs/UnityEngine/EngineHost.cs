@@ -211,9 +211,9 @@ namespace UnityEngine
 			{
 				return m.Invoke(mb, m.GetParameters().Length == 1 ? new object[] { arg } : null);
 			}
-			catch (TargetInvocationException e)
+			catch (Exception e)
 			{
-				Debug.LogError(e.InnerException.ToString());
+				Debug.LogError((e is TargetInvocationException ? e.InnerException : e).ToString());
 			}
 			return null;
 		}

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): GameObject, Component and Behaviour.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -49,11 +48,6 @@ namespace UnityEngine
 				Transform p = m_transform.m_parent;
 				return p == null || p.gameObject.activeInHierarchy;
 			}
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
 		}
 
 		public void SetActive(bool value)
@@ -195,11 +189,6 @@ namespace UnityEngine
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
 
-		public bool CompareTag(string tag)
-		{
-			return m_gameObject.tag == tag;
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_gameObject.GetComponent<T>();
@@ -224,11 +213,6 @@ namespace UnityEngine
 		{
 			return m_gameObject.GetComponentInChildren<T>(includeInactive);
 		}
-
-		public void SendMessage(string methodName, object value = null)
-		{
-			m_gameObject.SendMessage(methodName, value);
-		}
 	}
 
 	public class Behaviour : Component
@@ -246,8 +230,6 @@ namespace UnityEngine
 				OnEnabledChanged();
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_bEnabled && m_gameObject.activeInHierarchy; } }
 
 		internal virtual void OnEnabledChanged()
 		{

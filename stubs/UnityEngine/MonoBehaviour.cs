@@ -60,7 +60,8 @@ namespace UnityEngine
 				if (!bMore)
 				{
 					m_stack.Pop();
-					m_bDone = m_stack.Count == 0;
+					if (m_stack.Count == 0)
+						m_bDone = true;
 					continue;
 				}
 				m_wait = top.Current;
@@ -104,12 +105,6 @@ namespace UnityEngine
 			if (!c.m_bDone)
 				EngineHost.s_routines.Add(c);
 			return c;
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.m_bDone = true;
 		}
 
 		public void StopAllCoroutines()

@@ -105,7 +105,7 @@ namespace UnityEngine
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if (p == m_parent || (p != null && p.IsChildOf(this)))
+			if (ReferenceEquals(p, m_parent) || (p != null && p.IsChildOf(this)))
 				return;
 			bool bWasActive = m_gameObject.activeInHierarchy;
 			Vector3 vPos = position;

@@ -18,16 +18,6 @@ namespace UnityEngine.Events
 			m_calls.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			m_calls.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			m_calls.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in m_calls.ToArray())
@@ -55,43 +45,12 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 		public int pointerId { get; set; }
 	}
-
-	public interface IEventSystemHandler
-	{
-	}
-
-	public interface IPointerDownHandler : IEventSystemHandler
-	{
-		void OnPointerDown(PointerEventData eventData);
-	}
-
-	public interface IPointerUpHandler : IEventSystemHandler
-	{
-		void OnPointerUp(PointerEventData eventData);
-	}
-
-	public interface IPointerEnterHandler : IEventSystemHandler
-	{
-		void OnPointerEnter(PointerEventData eventData);
-	}
-
-	public interface IPointerExitHandler : IEventSystemHandler
-	{
-		void OnPointerExit(PointerEventData eventData);
-	}
-
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick(PointerEventData eventData);
-	}
 }
 
 namespace UnityEngine.UI
 {
-	public class Selectable : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+	public class Selectable : MonoBehaviour
 	{
-		public bool interactable { get; set; } = true;
-
 		protected virtual void Start()
 		{
 		}
@@ -113,7 +72,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent
@@ -123,12 +82,6 @@ namespace UnityEngine.UI
 		ButtonClickedEvent m_onClick = new ButtonClickedEvent();
 
 		public ButtonClickedEvent onClick { get { return m_onClick; } set { m_onClick = value; } }
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (interactable && isActiveAndEnabled)
-				m_onClick.Invoke();
-		}
 	}
 
 	public class Toggle : Selectable
