@@ -11,6 +11,7 @@ namespace Host
 {
 	public static class Scenes
 	{
+		// the local tank's layer: its laser sight does not trace it; bullets hit it. Scenery triggers are on 2 (Ignore Raycast).
 		public const int PlayerLayer = 8;
 
 		public static void Register()
@@ -79,7 +80,6 @@ namespace Host
 			Camera cam = Obj("Main Camera", null, pos).AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			cam.transform.rotation = Quaternion.Euler(euler);
-			cam.gameObject.AddComponent<AudioListener>();
 			return cam;
 		}
 
@@ -165,7 +165,6 @@ namespace Host
 			box.isTrigger = true;
 			box.size = new Vector3(2, 2, 2);
 			go.AddComponent<Rigidbody>();
-			go.AddComponent<MeshRenderer>();
 			DestructibleEnv env = go.AddComponent<DestructibleEnv>();
 			env.m_eMoveMode = mode;
 			env.m_fSpeed = 0.1f;
@@ -196,7 +195,7 @@ namespace Host
 			Stick(canvas, "move", new Vector2(200, 200), false);
 			Stick(canvas, "attack", new Vector2(1080, 200), true);
 
-			Transform death = Effect("envDeath", true);
+			Transform death = Prefab(new GameObject("envDeath", typeof(ObjectInPool), typeof(ParticleSystem), typeof(Rigidbody)).transform);
 			Env("walker", MoveMode.RANDOM_WALK, new Vector3(515, 0.5f, 520), death);
 			Env("tree", MoveMode.TREE, new Vector3(485, 1, 520), death);
 			Env("stone", MoveMode.STONE, new Vector3(520, 0.5f, 488), death);
@@ -205,7 +204,9 @@ namespace Host
 
 			GameObject zone = Obj("radarHideZone", null, new Vector3(540, 1, 540));
 			zone.layer = 2;
-			zone.AddComponent<BoxCollider>().size = new Vector3(20, 4, 20);
+			BoxCollider zoneBox = zone.AddComponent<BoxCollider>();
+			zoneBox.isTrigger = true;
+			zoneBox.size = new Vector3(20, 4, 20);
 			zone.AddComponent<EnamyRadarHideZone>();
 
 			LightingArea light = Obj("lightingArea", null, new Vector3(500, 0, 540)).AddComponent<LightingArea>();
@@ -215,7 +216,6 @@ namespace Host
 			AnimationHide blink = Obj("beacon", null, new Vector3(510, 3, 510)).AddComponent<AnimationHide>();
 			blink.m_fTime = 0.5f;
 			blink.m_content = Obj("light", blink.transform, Vector3.zero).transform;
-			blink.m_content.gameObject.AddComponent<MeshRenderer>();
 
 			GameObject mill = Obj("windmill", null, new Vector3(470, 4, 510));
 			mill.AddComponent<MeshRenderer>();
@@ -226,19 +226,17 @@ namespace Host
 
 		// --- the Resources asset "ObjectsFactory" ---
 
-		static Transform Effect(string name, bool bBody)
+		static Transform Effect(string name, bool bPooled)
 		{
-			GameObject go = Obj(name, null, Vector3.zero);
-			go.AddComponent<ObjectInPool>();
-			go.AddComponent<ParticleSystem>();
-			if (bBody)
+			GameObject go = new GameObject(name, typeof(ParticleSystem));
+			if (bPooled)
 			{
-				go.AddComponent<Rigidbody>();
+				go.AddComponent<ObjectInPool>();
 			}
 			return Prefab(go.transform);
 		}
 
-		static Transform Renderer(string name)
+		static Transform RendererPrefab(string name)
 		{
 			GameObject go = Obj(name, null, Vector3.zero);
 			go.AddComponent<MeshRenderer>();
@@ -260,13 +258,12 @@ namespace Host
 			go.AddComponent<Rigidbody>();
 			go.AddComponent<AudioSource>();
 			CharacterController cc = go.AddComponent<CharacterController>();
-			cc.center = new Vector3(0, 1, 0);
-			cc.radius = 1.5f;
+			cc.center = new Vector3(0, 0.9f, 0);
+			cc.radius = 1;
 			cc.height = 2;
 			Player p = go.AddComponent<Player>();
 			p.m_charController = cc;
-			p.m_explosionEffect = Effect("playerExplosion", false);
-			p.m_laserPrefab = Renderer("laser");
+			p.m_laserPrefab = RendererPrefab("laser");
 			p.m_playerLaserTraceMask = 1;
 			p.m_cameraPivotTeam1 = Pivot("cameraPivotTeam1", go.transform, new Vector3(0, 18, -14), 0);
 			p.m_cameraPivotTeam2 = Pivot("cameraPivotTeam2", go.transform, new Vector3(0, 18, 14), 180);
@@ -286,15 +283,14 @@ namespace Host
 			GameObject go = Obj("ForeignPlayer", null, Vector3.zero);
 			go.AddComponent<AudioSource>();
 			BoxCollider box = go.AddComponent<BoxCollider>();
-			box.center = new Vector3(0, 1, 0);
-			box.size = new Vector3(3, 2, 4);
+			box.center = new Vector3(0, 0.9f, 0);
+			box.size = new Vector3(3.2f, 2, 4);
 			CharacterController cc = go.AddComponent<CharacterController>();
-			cc.center = new Vector3(0, 1, 0);
-			cc.radius = 1.5f;
+			cc.center = new Vector3(0, 0.9f, 0);
+			cc.radius = 1;
 			cc.height = 2;
 			ForeignPlayer p = go.AddComponent<ForeignPlayer>();
 			p.m_charController = cc;
-			p.m_explosionEffect = Effect("foreignExplosion", false);
 			p.m_radarTeam1 = Radar("radarTeam1", go.transform);
 			p.m_radarTeam2 = Radar("radarTeam2", go.transform);
 			p.m_uiLableAnchore = Obj("lableAnchore", go.transform, new Vector3(0, 3, 0)).transform;
@@ -310,7 +306,7 @@ namespace Host
 			Bullet b = go.AddComponent<Bullet>();
 			go.AddComponent<ObjectInPool>();
 			go.AddComponent<AudioSource>();
-			b.m_explosionEffect = Effect(name + "Explosion", false);
+			b.m_explosionEffect = Effect(name + "Explosion", true);
 			b.m_mask = 1 | (1 << PlayerLayer);
 			return Prefab(go.transform);
 		}
@@ -319,8 +315,8 @@ namespace Host
 		{
 			GameObject go = Obj("Tank" + iId, null, Vector3.zero);
 			BoxCollider box = go.AddComponent<BoxCollider>();
-			box.center = new Vector3(0, 1, 0);
-			box.size = new Vector3(3, 2, 4);
+			box.center = new Vector3(0, 0.9f, 0);
+			box.size = new Vector3(3.2f, 2, 4);
 			TankView v = go.AddComponent<TankView>();
 			v.m_body = Obj("body", go.transform, Vector3.zero).transform;
 			v.m_bodyRenderer = v.m_body.gameObject.AddComponent<MeshRenderer>();
@@ -349,7 +345,7 @@ namespace Host
 				f.m_tanks[i] = TankPrefab(i);
 			}
 			ShieldInteractorView shield = Obj("shield", null, Vector3.zero).AddComponent<ShieldInteractorView>();
-			shield.m_effect = Effect("shieldEffect", false);
+			shield.m_effect = Effect("shieldEffect", true);
 			f.m_interactors = new InteractorView[] { Prefab(shield) };
 			f.m_respShieldEffect = Effect("respShield", false);
 			f.m_weaponSprites = new Sprite[] { new Sprite(), new Sprite() };

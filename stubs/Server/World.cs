@@ -305,16 +305,16 @@ namespace Server
 					Remove(it);
 				if (it.m_type == 1)
 					continue;
+				if (it.m_shield != 0 && (now >= it.m_shieldTimer || it.m_bDead))
+				{
+					ToAll(it, Ev.InteractorRemoved, Params(it, Key.InstanceId, it.m_shield), null);
+					it.m_shield = 0;
+				}
 				if (it.m_bDead)
 				{
 					if (now >= it.m_timer)
 						Respawn(it);
 					continue;
-				}
-				if (it.m_shield != 0 && now >= it.m_shieldTimer)
-				{
-					ToAll(it, Ev.InteractorRemoved, Params(it, Key.InstanceId, it.m_shield), null);
-					it.m_shield = 0;
 				}
 				if (it.m_bTarget)
 				{

@@ -161,8 +161,8 @@ namespace UnityEngine
 					fNear = Math.Max(fNear, Math.Min(t1, t2));
 					fFar = Math.Min(fFar, Math.Max(t1, t2));
 				}
-				bool bInside = origin.x > b.m_vMin.x && origin.y > b.m_vMin.y && origin.z > b.m_vMin.z
-					&& origin.x < b.m_vMax.x && origin.y < b.m_vMax.y && origin.z < b.m_vMax.z;
+				bool bInside = origin.x >= b.m_vMin.x && origin.y >= b.m_vMin.y && origin.z >= b.m_vMin.z
+					&& origin.x <= b.m_vMax.x && origin.y <= b.m_vMax.y && origin.z <= b.m_vMax.z;
 				if (!bInside && fNear <= fFar && fNear <= fBest)
 				{
 					fBest = fNear;
