@@ -17,11 +17,8 @@ namespace ExitGames.Client.Photon
 		void OnEvent(EventData eventData);
 	}
 
-	public class OperationResponse
+	public class ParameterData
 	{
-		public byte OperationCode;
-		public short ReturnCode;
-		public string DebugMessage;
 		public Dictionary<byte, object> Parameters;
 
 		public object this[byte key]
@@ -36,20 +33,15 @@ namespace ExitGames.Client.Photon
 		}
 	}
 
-	public class EventData
+	public class OperationResponse : ParameterData
+	{
+		public byte OperationCode;
+		public short ReturnCode;
+		public string DebugMessage;
+	}
+
+	public class EventData : ParameterData
 	{
 		public byte Code;
-		public Dictionary<byte, object> Parameters;
-
-		public object this[byte key]
-		{
-			get
-			{
-				object value;
-				if (Parameters != null && Parameters.TryGetValue(key, out value))
-					return value;
-				return null;
-			}
-		}
 	}
 }
