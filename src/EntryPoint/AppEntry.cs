@@ -17,7 +17,7 @@ namespace EntryPoint
 			DontDestroyOnLoad(gameObject);
 		}
 
-		void Update()
+		void LateUpdate()
 		{
 			Reseption.RcClient.Instance.OnUpdate();
 			if(Core.Game.Instance.NetGame != null)
