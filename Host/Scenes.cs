@@ -250,6 +250,15 @@ namespace Host
 			return t;
 		}
 
+		static CharacterController Controller(GameObject go)
+		{
+			CharacterController cc = go.AddComponent<CharacterController>();
+			cc.center = new Vector3(0, 0.9f, 0);
+			cc.radius = 1;
+			cc.height = 2;
+			return cc;
+		}
+
 		static Player PlayerPrefab()
 		{
 			GameObject go = Obj("Player", null, Vector3.zero);
@@ -257,10 +266,7 @@ namespace Host
 			go.layer = PlayerLayer;
 			go.AddComponent<Rigidbody>();
 			go.AddComponent<AudioSource>();
-			CharacterController cc = go.AddComponent<CharacterController>();
-			cc.center = new Vector3(0, 0.9f, 0);
-			cc.radius = 1;
-			cc.height = 2;
+			CharacterController cc = Controller(go);
 			Player p = go.AddComponent<Player>();
 			p.m_charController = cc;
 			p.m_laserPrefab = RendererPrefab("laser");
@@ -285,10 +291,7 @@ namespace Host
 			BoxCollider box = go.AddComponent<BoxCollider>();
 			box.center = new Vector3(0, 0.9f, 0);
 			box.size = new Vector3(3.2f, 2, 4);
-			CharacterController cc = go.AddComponent<CharacterController>();
-			cc.center = new Vector3(0, 0.9f, 0);
-			cc.radius = 1;
-			cc.height = 2;
+			CharacterController cc = Controller(go);
 			ForeignPlayer p = go.AddComponent<ForeignPlayer>();
 			p.m_charController = cc;
 			p.m_radarTeam1 = Radar("radarTeam1", go.transform);

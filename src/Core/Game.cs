@@ -64,7 +64,7 @@ namespace Core
 			{
 				NetGame.Disconnect();
 			}
-			NetGame = new NetGame(Factory.Instance);
+			NetGame = new NetGame();
 			NetGame.ItemCreated += OnItemCreated;
 			NetGame.ItemDestroyed += OnItemDestroyed;
 

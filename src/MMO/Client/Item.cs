@@ -143,6 +143,14 @@ namespace MMO.Client.Unity
 
 	internal static class Params
 	{
+		public static void Log(DebugLevel level, string message)
+		{
+			if (level == DebugLevel.ERROR)
+				Debug.LogError(message);
+			else
+				Debug.Log(message);
+		}
+
 		public static float[] FromVector(Vector3 v)
 		{
 			return new float[] { v.x, v.y, v.z };

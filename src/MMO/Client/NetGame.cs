@@ -10,7 +10,6 @@ namespace MMO.Client.Unity
 {
 	public class NetGame : IPhotonPeerListener
 	{
-		private World.IPoolObjectsFactory m_factory;
 		private Peer m_peer;
 		private string m_strToken;
 		private int m_iVehicleId;
@@ -23,9 +22,8 @@ namespace MMO.Client.Unity
 		public event Action<Item> ItemDestroyed;
 		public event Action<bool> WorldEntered;
 
-		public NetGame(World.IPoolObjectsFactory factory)
+		public NetGame()
 		{
-			m_factory = factory;
 			Items = new Dictionary<int, Item>();
 		}
 
@@ -89,10 +87,7 @@ namespace MMO.Client.Unity
 
 		public void DebugReturn(DebugLevel level, string message)
 		{
-			if (level == DebugLevel.ERROR)
-				Debug.LogError(message);
-			else
-				Debug.Log(message);
+			Params.Log(level, message);
 		}
 
 		public void OnStatusChanged(StatusCode statusCode)

@@ -104,10 +104,7 @@ namespace MMO.Client.Unity.Reseption
 
 		public void DebugReturn(DebugLevel level, string message)
 		{
-			if (level == DebugLevel.ERROR)
-				Debug.LogError(message);
-			else
-				Debug.Log(message);
+			Params.Log(level, message);
 		}
 
 		public void OnStatusChanged(StatusCode statusCode)
