@@ -78,7 +78,7 @@ namespace Game.Tests
 			Soon(() => Vector3.Angle(b.View.m_cannon.forward, P.transform.position - b.transform.position) < 15);
 
 			Assert.True(FireAtBot(() => label.m_hp.fillAmount < 1, 8));
-			Assert.True(FireAtBot(() => !b.gameObject.activeSelf, 30));
+			Assert.True(FireAtBot(() => !b.gameObject.activeSelf, 45));
 			Assert.Equal(0, Hp(b));
 			Assert.NotNull(EngineHost.Find("tankDeath" + b.Item.Property["vehicleId"] + "(Clone)"));
 			Soon(() => b.gameObject.activeSelf, 6);

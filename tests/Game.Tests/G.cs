@@ -179,9 +179,23 @@ namespace Game.Tests
 			return ok;
 		}
 
+		static bool Near(float d)
+		{
+			return Vector3.Distance(Bot.transform.position, P.transform.position) < d;
+		}
+
 		public static bool FireAtBot(Func<bool> done, float seconds)
 		{
-			return Stick("attack", () => Bot.transform.position, done, seconds);
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (DateTime.Now < end)
+			{
+				// shells of a tank that stands on the bot start past it: back off first
+				if (Near(4))
+					Stick("move", () => 2 * P.transform.position - Bot.transform.position, () => !Near(6), 2);
+				if (Stick("attack", () => Bot.transform.position, () => done() || Near(4), (float)(end - DateTime.Now).TotalSeconds) && done())
+					return true;
+			}
+			return false;
 		}
 
 		static object F(object o, string field)
