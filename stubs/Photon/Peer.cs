@@ -11,6 +11,8 @@ namespace ExitGames.Client.Photon
 	{
 		const double ConnectTimeout = 3.0;
 		const double ConnectResend = 0.5;
+		const double KeepAlive = 1.0;
+		const double DisconnectTimeout = 10.0;
 
 		IPhotonPeerListener m_listener;
 		bool m_bLog;
@@ -20,7 +22,8 @@ namespace ExitGames.Client.Photon
 		bool m_bConnected;
 		bool m_bDisconnectPending;
 		Stopwatch m_connectTimer = new Stopwatch();
-		double m_lastConnectSent;
+		double m_lastSent;
+		double m_lastHeard;
 		byte[] m_buffer = new byte[65536];
 
 		public Peer(IPhotonPeerListener listener, ConnectionProtocol protocol, bool bLog)
@@ -44,7 +47,6 @@ namespace ExitGames.Client.Photon
 			m_socket.Blocking = false;
 			m_socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
 			m_connectTimer.Restart();
-			m_lastConnectSent = 0;
 			Send(new Message { Kind = MessageKind.Connect, Text = appName });
 			return true;
 		}
@@ -78,23 +80,27 @@ namespace ExitGames.Client.Photon
 				Message m = Receive();
 				if (m == null)
 					break;
-				if (m_bLog)
+				m_lastHeard = m_connectTimer.Elapsed.TotalSeconds;
+				if (m_bLog && !(m_bConnected && m.Kind == MessageKind.ConnectAck))
 					m_listener.DebugReturn(DebugLevel.INFO, "recv " + m_appName + ": " + m);
 				Dispatch(m);
 			}
-			if (m_socket != null && !m_bConnected)
+			// not yet connected: resend the connect until the timeout; connected: the same connect keeps the link alive
+			if (m_socket != null)
 			{
 				double elapsed = m_connectTimer.Elapsed.TotalSeconds;
-				if (elapsed > ConnectTimeout)
+				if (!m_bConnected && elapsed > ConnectTimeout)
 				{
 					Close();
 					m_listener.OnStatusChanged(StatusCode.ExceptionOnConnect);
 				}
-				else if (elapsed - m_lastConnectSent > ConnectResend)
+				else if (m_bConnected && elapsed - m_lastHeard > DisconnectTimeout)
 				{
-					m_lastConnectSent = elapsed;
-					Send(new Message { Kind = MessageKind.Connect, Text = m_appName });
+					Close();
+					m_listener.OnStatusChanged(StatusCode.TimeoutDisconnect);
 				}
+				else if (elapsed - m_lastSent > (m_bConnected ? KeepAlive : ConnectResend))
+					Send(new Message { Kind = MessageKind.Connect, Text = m_appName });
 			}
 		}
 
@@ -169,8 +175,9 @@ namespace ExitGames.Client.Photon
 
 		bool Send(Message m)
 		{
-			if (m_bLog)
+			if (m_bLog && !(m_bConnected && m.Kind == MessageKind.Connect))
 				m_listener.DebugReturn(DebugLevel.INFO, "send " + m_appName + ": " + m);
+			m_lastSent = m_connectTimer.Elapsed.TotalSeconds;
 			try
 			{
 				m_socket.SendTo(Protocol.Write(m), m_server);

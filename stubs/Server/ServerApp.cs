@@ -19,10 +19,13 @@ namespace Server
 		public Item m_avatar;
 		public Item m_bot;
 		public Dictionary<int, bool> m_known = new Dictionary<int, bool>();	// item id -> visible
+		public float m_lastHeard;
 	}
 
 	public class ServerApp
 	{
+		const float SessionTimeout = 10;
+
 		Socket m_socket;
 		HttpListener m_http;
 		Thread m_udpThread;
@@ -96,6 +99,9 @@ namespace Server
 					}
 					if (Now - fLastTick >= 0.05f)
 					{
+						foreach (Session s in new List<Session>(m_sessions.Values))
+							if (Now - s.m_lastHeard > SessionTimeout)
+								Drop(s);
 						m_world.Tick(Now, Now - fLastTick);
 						fLastTick = Now;
 					}
@@ -141,6 +147,8 @@ namespace Server
 				else
 					Answer(s, m.Code, 1, null);
 			}
+			if (m_sessions.TryGetValue(from, out s))
+				s.m_lastHeard = Now;
 		}
 
 		void Drop(Session s)

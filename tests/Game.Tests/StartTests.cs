@@ -140,6 +140,13 @@ namespace Game.Tests
 			RcClient.Instance.Disconnect();
 			In("Start");
 			Assert.Equal("CONNECTING CONNECTED DISCONNECT ", states);
+			// a lost server: its peer times out
+			Server.ServerApp own = Server.ServerApp.Start(0, 0, null);
+			Reset("127.0.0.1:" + own.UdpPort);
+			Start();
+			In("SelectCharacter");
+			own.Stop();
+			Assert.Contains("Code:TimeoutDisconnect", Log(() => Soon(() => Application.loadedLevelName == "Start", 15)));
 		}
 	}
 }
