@@ -77,13 +77,14 @@ namespace Server
 			else if (code == Op.BuyGolds)
 			{
 				int amount = p.ContainsKey(Key.Amount) ? (int)p[Key.Amount] : 0;
-				answer[Key.Success] = s.m_account != null && amount > 0;
+				bool bPaid = ServerApp.AcceptsPurchases && s.m_account != null && amount > 0;
+				answer[Key.Success] = bPaid;
 				if (s.m_account != null)
 				{
-					if (amount > 0)
+					if (bPaid)
 						s.m_account.m_golds += amount;
 					answer[Key.Golds] = s.m_account.m_golds;
-					Console.WriteLine("BuyGolds " + s.m_account.m_name + " +" + amount + " = " + s.m_account.m_golds);
+					Console.WriteLine("BuyGolds " + s.m_account.m_name + (bPaid ? " +" : " unpaid ") + amount + " = " + s.m_account.m_golds);
 				}
 				app.Answer(s, code, 0, answer);
 			}

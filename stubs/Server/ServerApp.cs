@@ -26,6 +26,9 @@ namespace Server
 	{
 		const float SessionTimeout = 10;
 
+		// The stand-in cannot verify an order with the store: BuyGolds answers unpaid. Only a test sets this.
+		public static bool AcceptsPurchases { get; set; }
+
 		Socket m_socket;
 		HttpListener m_http;
 		Thread m_udpThread;

@@ -263,7 +263,7 @@ namespace Server
 			foreach (Item it in m_items.Values)
 			{
 				float dx = it.m_x - pos[0], dz = it.m_z - pos[2];
-				if (it.m_type != 0 || it.m_bDead || it == caster || dx * dx + dz * dz > BLAST * BLAST)
+				if (it.m_type != 0 || it.m_bDead || it.m_shield != 0 || it == caster || dx * dx + dz * dz > BLAST * BLAST)
 					continue;
 				int hp = Math.Max(0, it.Prop("hp") - damage);
 				SetProp(it, "hp", hp);

@@ -36,8 +36,13 @@ namespace Game.Tests
 			Wait(0.3f);
 			Assert.True(rc.Golds == golds && PlayerPrefs.GetInt("inapp", 0) == 0 && !iap.IsVipUser());
 
+			// the server stand-in answers unpaid, unless the test switches it
 			PlayerPrefs.SetInt("inapp", 1);
-			iap.OnTransactionComplite(new InAppTransaction { success = true, productId = iap.GOLDS_PACK_SMALL, orderId = "o1", signature = "s1" });
+			InAppTransaction t = new InAppTransaction { success = true, productId = iap.GOLDS_PACK_SMALL, orderId = "o1", signature = "s1" };
+			Assert.Contains("unpaid", Log(() => { iap.OnTransactionComplite(t); Wait(1); }));
+			Assert.True(rc.Golds == golds && PlayerPrefs.GetInt("inapp", 0) == 1);
+			Server.ServerApp.AcceptsPurchases = true;
+			iap.OnTransactionComplite(t);
 			Soon(() => rc.Golds == golds + 500);
 			Assert.True(PlayerPrefs.GetInt("inapp", 1) == 0 && iap.IsVipUser());
 
@@ -47,6 +52,7 @@ namespace Game.Tests
 			PlayerPrefs.SetString("transaction.signature", "s2");
 			iap.CompliteAllPurchase();
 			Soon(() => rc.Golds == golds + 1700);
+			Server.ServerApp.AcceptsPurchases = false;
 			Assert.True(PlayerPrefs.GetInt("inapp", 1) == 0 && PlayerPrefs.GetString("transaction.productId", "-") == "");
 		}
 	}
