@@ -310,6 +310,10 @@ namespace Host
 			go.AddComponent<ObjectInPool>();
 			go.AddComponent<AudioSource>();
 			b.m_explosionEffect = Effect(name + "Explosion", true);
+			if (name == "shell")
+			{
+				b.m_hitExplosionEffect = Effect(name + "Hit", true);
+			}
 			b.m_mask = 1 | (1 << PlayerLayer);
 			return Prefab(go.transform);
 		}

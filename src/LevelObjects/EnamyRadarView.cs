@@ -6,7 +6,7 @@ namespace LevelObjects
 	public class EnamyRadarView : MonoBehaviour 
 	{
 
-		void Start () 
+		void OnEnable () 
 		{
 			StartCoroutine(AnimateView());
 		}

@@ -35,6 +35,10 @@ namespace UI
 				return;
 			}
 
+			// a hidden tank takes its label with it
+			m_name.gameObject.SetActive(Anchore.gameObject.activeInHierarchy);
+			m_hp.gameObject.SetActive(Anchore.gameObject.activeInHierarchy);
+
 			if(Camera.main != null)
 			{
 				transform.position = Camera.main.WorldToScreenPoint(Anchore.position);

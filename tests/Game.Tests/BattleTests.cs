@@ -117,7 +117,7 @@ namespace Game.Tests
 			Soon(() => envs.All(e => e.gameObject.activeSelf), 1);
 			Assert.True(envs[0].CellPosX == 51 && envs[0].CellPosY == 52);
 			Vector3 walk = envs[0].transform.position, stone = envs[2].transform.position;
-			Soon(() => envs[0].transform.position != walk, 2);
+			Soon(() => envs[0].transform.position != walk, 7.5f);	// a turn (up to 4 s) and a random pause (up to 3 s)
 			Assert.True(stone == envs[2].transform.position);
 			Assert.True(Stick("move", () => envs[4].transform.position, () => envs[4] == null, 20));
 			Assert.NotNull(EngineHost.Find("envDeath(Clone)"));
@@ -130,6 +130,10 @@ namespace Game.Tests
 			Soon(() => !blink.enabled, 2);
 			Vector3 zone = new Vector3(540, 0, 540);
 			Assert.True(Stick("move", () => zone, () => !On(Bot.m_radarTeam1) && !On(Bot.m_radarTeam2), 25));
+			// out of the zone again, the icon goes on blinking
+			Assert.True(Stick("move", () => new Vector3(500, 0, 500), () => On(Bot.m_radarTeam1), 25));
+			bool shown = blink.enabled;
+			Soon(() => blink.enabled != shown, 6);
 		}
 
 		[Fact]
