@@ -36,8 +36,9 @@ namespace UI
 			}
 
 			// a hidden tank takes its label with it
-			m_name.gameObject.SetActive(Anchore.gameObject.activeInHierarchy);
-			m_hp.gameObject.SetActive(Anchore.gameObject.activeInHierarchy);
+			bool bShow = Anchore.gameObject.activeInHierarchy;
+			m_name.gameObject.SetActive(bShow);
+			m_hp.gameObject.SetActive(bShow);
 
 			if(Camera.main != null)
 			{

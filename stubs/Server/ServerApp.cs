@@ -150,7 +150,7 @@ namespace Server
 				else
 					Answer(s, m.Code, 1, null);
 			}
-			if (m_sessions.TryGetValue(from, out s))
+			if (s != null)
 				s.m_lastHeard = Now;
 		}
 
