@@ -230,6 +230,7 @@ namespace LevelObjects
             m_view = Factory.Instance.InstanceTankView(iTypeId.Value, transform);
             m_viewOffset = m_view.transform.localPosition + new Vector3(0, 0.1f, 0);
             m_bInited = true;
+            m_fOldUpdateTime = Time.time;
 
             m_vCannonStartLocalPos = m_view.m_cannon.localPosition;
 
@@ -238,7 +239,7 @@ namespace LevelObjects
                 int? iDT = Item.Property["move_speed"] as int?;
                 MoveSpeed = iDT.Value;
             }
-            else if(item.Property.ContainsKey("damage_mult"))
+            if(item.Property.ContainsKey("damage_mult"))
             {
                 int? iFactor = Item.Property["damage_mult"] as int?;
                 DamageMult = iFactor.Value / 100.0f;

@@ -20,6 +20,10 @@ namespace LevelObjects
 
         void OnDisable()
         {
+            StopAllCoroutines();
+            if (m_bActive)
+                RenderSettings.ambientGroundColor = m_startColor;
+            m_bActive = false;
         }
 
         IEnumerator FillNewColor(Color c, bool bActive)

@@ -123,7 +123,7 @@ namespace LevelObjects
 				int? iVehId = value as int?;
 				ChangeView(iVehId.Value);
 
-				MoveSpeed = 10;
+				MoveSpeed = (int)Lerp(7, 14, (((float)(StaticDb.Instance.vehicle[iVehId.Value].speed.Value)) / 100.0f));
 
 				if(m_playerLaser != null) 
 				{
@@ -193,13 +193,13 @@ namespace LevelObjects
 			{
 				Item_PropertyChanged(item, "team", item.Property["team"]);
 			}
-			else if (item.Property.ContainsKey("move_speed"))
+			if (item.Property.ContainsKey("move_speed"))
 			{
 				int? fMoveSpeed = Item.Property["move_speed"] as int?;
 				if (fMoveSpeed != null)
 					this.MoveSpeed = fMoveSpeed.Value;
 			}
-			else if (item.Property.ContainsKey("damage_mult"))
+			if (item.Property.ContainsKey("damage_mult"))
 			{
 				int? fDamageMult = Item.Property["damage_mult"] as int?;
 				if (fDamageMult != null)
@@ -444,7 +444,7 @@ namespace LevelObjects
 					}
 				}
 
-				if( fSpeedMagnitude > 0.1f && m_audio.clip != m_audioMove)
+				if( fSpeedMagnitude > 0.1f && m_audio.clip != (m_view.m_audioMove != null ? m_view.m_audioMove : m_audioMove))
 				{
 					m_audio.Stop();
 					if(m_view.m_audioMove != null)
@@ -471,7 +471,7 @@ namespace LevelObjects
 			{
 				m_vAnimCameraCannonOffset = Vector3.Lerp(m_vAnimCameraCannonOffset, transform.forward * 10, Time.deltaTime * 0.5f);
 			}
-			else
+			else if (m_view != null)
 			{
 				m_vAnimCameraCannonOffset = Vector3.Lerp(m_vAnimCameraCannonOffset, m_view.m_cannon.forward * 10, Time.deltaTime * 2f);
 			}

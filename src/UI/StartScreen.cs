@@ -450,9 +450,10 @@ namespace UI
 				m_loginFauled.gameObject.SetActive(false);
 				if(m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.PASSWORD || m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.REGISTRATION)
 				{
-					PlayerPrefs.SetString("login_v2", m_login.text);
+					bool bReg = m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.REGISTRATION;
+					PlayerPrefs.SetString("login_v2", bReg ? m_regLogin.text : m_login.text);
 					if(m_savePassword.isOn)
-						PlayerPrefs.SetString("password_v2", m_password.text);
+						PlayerPrefs.SetString("password_v2", bReg ? m_regPassword.text : m_password.text);
 					else
 						PlayerPrefs.SetString("password_v2", string.Empty);
 

@@ -32,6 +32,7 @@ namespace UI
 		{
 			if(bShow)
 				gameObject.SetActive(true);
+			StopAllCoroutines();
 			StartCoroutine(AnimateShow(bShow));
 		}
 

@@ -18,6 +18,9 @@ namespace Utils
             foreach (Transform ignoredObject in ignoreObjects)
             {
                 Layers.CollectLayersInfo(ignoredObject, ignoredObjectPrevLayers);
+            }
+            foreach (Transform ignoredObject in ignoreObjects)
+            {
                 Layers.SetLayerReqursive(ignoredObject, IgnoredLayerId);
             }
             Vector3 vDir = vTo - vFrom;

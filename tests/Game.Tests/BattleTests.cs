@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.G;
@@ -64,6 +67,12 @@ namespace Game.Tests
 			Soon(() => P.State == EItemStates.Alive, 6);
 			Assert.True(view.gameObject.activeSelf);
 			Soon(() => P.HpProgress == 1, 1);
+
+			// every property that comes with the tank applies, not just its team
+			P.Item.Property["move_speed"] = 20;
+			P.Item.Property["damage_mult"] = 140;
+			typeof(MMO.Client.Unity.Item).GetMethod("RaiseSetProperty", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(P.Item, null);
+			Assert.True(P.MoveSpeed == 20 && view.m_cannon.localScale == Vector3.one * 1.4f);
 		}
 
 		[Fact]
@@ -83,6 +92,17 @@ namespace Game.Tests
 			Assert.NotNull(EngineHost.Find("tankDeath" + b.Item.Property["vehicleId"] + "(Clone)"));
 			Soon(() => b.gameObject.activeSelf, 6);
 			Soon(() => label.m_hp.fillAmount == 1, 1);
+
+			// a tank that is moving as it comes into view starts where the server puts it
+			float[] at = new float[] { 300, 0, 300 };
+			Core.Game.Instance.NetGame.OnEvent(new EventData { Code = EventCode.ItemCreated, Parameters = new Dictionary<byte, object>
+				{ { ParameterCode.ItemId, 999 }, { ParameterCode.Position, at }, { ParameterCode.Properties, new Dictionary<string, object>(b.Item.Property) } } });
+			Core.Game.Instance.NetGame.OnEvent(new EventData { Code = EventCode.ItemMoved, Parameters = new Dictionary<byte, object>
+				{ { ParameterCode.ItemId, 999 }, { ParameterCode.Position, at }, { ParameterCode.Velocity, new float[] { 5, 0 } }, { ParameterCode.Move, true } } });
+			ForeignPlayer c = null;
+			Soon(() => (c = EngineHost.SceneObjects.Select(o => o.GetComponent<ForeignPlayer>()).FirstOrDefault(f => f && f.Item.Id == 999)) != null && c.View != null);
+			EngineHost.Step();
+			Assert.InRange(c.transform.position.x, 300, 301);
 		}
 
 		[Fact]
@@ -141,6 +161,12 @@ namespace Game.Tests
 		{
 			Vector3 near = new Vector3(500, 0, 528);
 			Assert.True(Stick("move", () => near, () => Mathf.Abs(RenderSettings.ambientGroundColor.b - 0.6f) < 0.01f, 20));
+			// switched off, the area gives the light back; on again, it tints it again
+			LevelObjects.LightingArea area = C<LevelObjects.LightingArea>("lightingArea");
+			area.enabled = false;
+			Assert.Equal(Color.white, RenderSettings.ambientGroundColor);
+			area.enabled = true;
+			Soon(() => Mathf.Abs(RenderSettings.ambientGroundColor.b - 0.6f) < 0.01f, 4);
 		}
 	}
 }

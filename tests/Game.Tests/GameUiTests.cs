@@ -75,6 +75,11 @@ namespace Game.Tests
 			Pointer("movePanel", new Vector2(300, 400), true);
 			panel.Update();
 			Assert.True(Joystick.GetValue("move") == new Vector4(300, 400, 1, -1));
+			// a finger is found by its id, not by its place among the touches
+			panel.OnPointerDown(touch);
+			Stick(new Vector2(600, 500));
+			panel.Update();
+			Assert.True(Joystick.GetValue("move") == new Vector4(600, 500, 1, -1));
 			panel.m_bTapControll = false;
 			panel.SwitchEditMode();
 			Pointer("movePanel", new Vector2(350, 150), true);

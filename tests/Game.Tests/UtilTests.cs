@@ -73,6 +73,9 @@ namespace Game.Tests
 			Assert.True(Raycast.Cast(Vector3.zero, Vector3.forward * 20, out hit, a.transform));
 			Assert.Same(b, hit.collider.gameObject);
 			Assert.True(a.layer == 3 && child.layer == 4);
+			// a child listed after its parent keeps its own layer too
+			Raycast.Cast(Vector3.zero, Vector3.forward * 20, out hit, new Transform[] { a.transform, child.transform });
+			Assert.True(a.layer == 3 && child.layer == 4);
 			Assert.False(Raycast.Cast(Vector3.zero, Vector3.forward * 20, out hit, new Transform[] { a.transform, b.transform }));
 		}
 
@@ -93,6 +96,8 @@ namespace Game.Tests
 			object timer = Activator.CreateInstance(t, true);
 			t.GetMethod("Start").Invoke(timer, null);
 			Thread.Sleep(200);
+			t.GetMethod("Stop").Invoke(timer, null);
+			Thread.Sleep(400);
 			Assert.InRange((double)t.GetProperty("Duration").GetValue(timer), 0.19, 0.5);
 		}
 	}

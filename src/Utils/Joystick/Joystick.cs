@@ -85,6 +85,8 @@ namespace Utils.Joystick
 
         public override void OnPointerExit(PointerEventData eventData)
         {
+            if (m_bLookUpPointer && m_iPointerId == eventData.pointerId)
+                OnEndInteract();
         }
 
 		public override void OnPointerUp(PointerEventData eventData)
@@ -124,7 +126,7 @@ namespace Utils.Joystick
         {
             if (m_bDown)
             {
-                Vector3 point = Vector3.zero;
+                Vector3 point = m_stick.transform.position;
                 if (m_iPointerId == -1)
                 {
                     point = Input.mousePosition;
@@ -164,7 +166,7 @@ namespace Utils.Joystick
                     else
                     {
                         m_stick.transform.localPosition = m_stick.transform.localPosition.normalized * m_fSize;
-                        Value = m_stick.transform.localPosition.normalized * m_fSize;
+                        Value = m_stick.transform.localPosition.normalized;
                     }
                   
                 }

@@ -56,7 +56,8 @@ namespace Utils.Joystick
 
         public override void OnPointerUp(PointerEventData eventData)
         {
-            m_bDown = false;
+            if (m_iPointerId == eventData.pointerId)
+                m_bDown = false;
         }
 
 
@@ -86,9 +87,10 @@ namespace Utils.Joystick
                 }
                 else
                 {
-                    if (Input.touchCount > m_iPointerId)
+                    foreach (var touch in Input.touches)
                     {
-                        value = Input.touches[m_iPointerId].position;
+                        if (touch.fingerId == m_iPointerId)
+                            value = touch.position;
                     }
                 }
                 value.z = 1;

@@ -115,8 +115,16 @@ namespace MMO.Client.Unity.Reseption
 				m_listener.OnConnect();
 				return;
 			}
+			if (statusCode != StatusCode.Disconnect && statusCode != StatusCode.TimeoutDisconnect && statusCode != StatusCode.ExceptionOnConnect)
+				return;
 			ConnectState = ERcConnectState.DISCONNECT;
+			List<PendingOperation> dropped = new List<PendingOperation>(m_pending);
 			m_pending.Clear();
+			foreach (PendingOperation op in dropped)
+			{
+				if (op.m_callback != null)
+					op.m_callback(op.m_handler, EOpRet.FAILED);
+			}
 			m_listener.OnDisconnect(statusCode);
 		}
 
