@@ -160,13 +160,14 @@ namespace Game.Tests
 		public void LightingArea()
 		{
 			Vector3 near = new Vector3(500, 0, 528);
-			Assert.True(Stick("move", () => near, () => Mathf.Abs(RenderSettings.ambientGroundColor.b - 0.6f) < 0.01f, 20));
+			System.Func<bool> tinted = () => Mathf.Abs(RenderSettings.ambientGroundColor.b - 0.6f) < 0.01f;
+			Assert.True(Stick("move", () => near, tinted, 20));
 			// switched off, the area gives the light back; on again, it tints it again
 			LevelObjects.LightingArea area = C<LevelObjects.LightingArea>("lightingArea");
 			area.enabled = false;
 			Assert.Equal(Color.white, RenderSettings.ambientGroundColor);
 			area.enabled = true;
-			Soon(() => Mathf.Abs(RenderSettings.ambientGroundColor.b - 0.6f) < 0.01f, 4);
+			Soon(tinted, 4);
 		}
 	}
 }
