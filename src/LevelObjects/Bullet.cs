@@ -74,11 +74,11 @@ namespace LevelObjects
 				m_oldCheckPos = transform.position;
 				
 				
-				Rigidbody formBody = GetComponent<Rigidbody>();
-				if(formBody != null)
+				Rigidbody body = GetComponent<Rigidbody>();
+				if(body != null)
 				{
-					formBody.angularVelocity = Vector3.zero;
-					formBody.velocity = Vector3.zero;
+					body.angularVelocity = Vector3.zero;
+					body.velocity = Vector3.zero;
 				}
 									
 				m_fOldUpdateTime = Time.time;

@@ -41,11 +41,11 @@ namespace LevelObjects
         {
             set
             {
-                float range = value;
+                float fMult = value;
                 if (value >= 1.5f) //damage can't be bigger than 150%
-                    range = 1.5f;
+                    fMult = 1.5f;
                 if(m_view != null)
-                    m_view.m_cannon.localScale = new Vector3(range, range, range);
+                    m_view.m_cannon.localScale = new Vector3(fMult, fMult, fMult);
             }
         }
 
@@ -236,8 +236,8 @@ namespace LevelObjects
 
             if(item.Property.ContainsKey("move_speed"))
             {
-                int? iDT = Item.Property["move_speed"] as int?;
-                MoveSpeed = iDT.Value;
+                int? iSpeed = Item.Property["move_speed"] as int?;
+                MoveSpeed = iSpeed.Value;
             }
             if(item.Property.ContainsKey("damage_mult"))
             {

@@ -309,8 +309,8 @@ namespace LevelObjects
 
 				m_view.gameObject.SetActive(false);
 
-				Transform t = (Transform)Instantiate(m_view.m_deathEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation);
-				EntryPoint.AppEntry.DestroyGameObject(t.gameObject, 10);
+				Transform explode = Instantiate(m_view.m_deathEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation);
+				EntryPoint.AppEntry.DestroyGameObject(explode.gameObject, 10);
 
 				Game.Instance.OnDeathLocalPlayer();
 
@@ -339,9 +339,9 @@ namespace LevelObjects
 					col.enabled = true;
 				}
 
-				Transform t2 = (Transform)Instantiate(Factory.Instance.m_respShieldEffect, transform.position, transform.rotation);
-				t2.parent = transform;
-				EntryPoint.AppEntry.DestroyGameObject(t2.gameObject, 5);
+				Transform shield = Instantiate(Factory.Instance.m_respShieldEffect, transform.position, transform.rotation);
+				shield.parent = transform;
+				EntryPoint.AppEntry.DestroyGameObject(shield.gameObject, 5);
 			}
 		}
 

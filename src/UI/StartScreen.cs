@@ -443,8 +443,8 @@ namespace UI
 		
 		void Login_Response(MMO.Common.IOperationHandler handler, MMO.Common.EOpRet retCode)
 		{
-			MMO.Client.Unity.Operations.Login.Handler resppnse = handler as MMO.Client.Unity.Operations.Login.Handler;
-			if(retCode == MMO.Common.EOpRet.SUCCESS && resppnse.Response.m_eLoginType == MMO.Common.Operations.ELoginType.OK)
+			MMO.Client.Unity.Operations.Login.Handler response = handler as MMO.Client.Unity.Operations.Login.Handler;
+			if(retCode == MMO.Common.EOpRet.SUCCESS && response.Response.m_eLoginType == MMO.Common.Operations.ELoginType.OK)
 			{
 				Debug.Log("Login SUCCESS");
 				m_loginFauled.gameObject.SetActive(false);
@@ -477,7 +477,7 @@ namespace UI
 			else
 			{
 				Debug.Log("Login FAULED, code:" + retCode.ToString());
-				if(resppnse.Response.m_eLoginType == MMO.Common.Operations.ELoginType.INVALID_LOGIN_OR_PASSWORD)
+				if(response.Response.m_eLoginType == MMO.Common.Operations.ELoginType.INVALID_LOGIN_OR_PASSWORD)
 				{
 					if(m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.PASSWORD)
 					{
@@ -493,7 +493,7 @@ namespace UI
 					SetConnectingState(false);
 				}
 				else
-				if(resppnse.Response.m_eLoginType == MMO.Common.Operations.ELoginType.PROTOCOL_VERSION)
+				if(response.Response.m_eLoginType == MMO.Common.Operations.ELoginType.PROTOCOL_VERSION)
 				{   SetConnectingState(false);
 					m_loginFauled.gameObject.SetActive(true);					
 				}

@@ -92,12 +92,12 @@ namespace UI
 			int iHDiff = CurrVehicle.hardness.Value - DiffVehicle.hardness.Value;
 			int iSpeedDiff = CurrVehicle.speed.Value - DiffVehicle.speed.Value;
 			int iAttSpeedDiff = CurrVehicle.attackspeed.Value - DiffVehicle.attackspeed.Value;
-			int iDiffDiff = CurrVehicle.damage.Value - DiffVehicle.damage.Value;
+			int iDamageDiff = CurrVehicle.damage.Value - DiffVehicle.damage.Value;
 
 			UpdateDiff(m_rpHpFillAdd, m_rpHpFillSub, m_rpHpValueAdd, 			 DiffVehicle.hardness.Value / 2000.0f, iHDiff);
 			UpdateDiff(m_rpSpeedFillAdd, m_rpSpeedFillSub, m_rpSpeedValueAdd, 	 DiffVehicle.speed.Value / 100.0f, iSpeedDiff);
 			UpdateDiff(m_rpAttackSpeedFillAdd, m_rpAttackSpeedFillSub, m_rpAttackSpeedValueAdd, DiffVehicle.attackspeed.Value / 100.0f, iAttSpeedDiff);
-			UpdateDiff(m_rpDamageFillAdd, m_rpDamageFillSub, m_rpDamageValueAdd, DiffVehicle.damage.Value / 200.0f, iDiffDiff);
+			UpdateDiff(m_rpDamageFillAdd, m_rpDamageFillSub, m_rpDamageValueAdd, DiffVehicle.damage.Value / 200.0f, iDamageDiff);
 
 			if(CurrVehicle.gold_mult != null)
 			{

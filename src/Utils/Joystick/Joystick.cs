@@ -102,9 +102,9 @@ namespace Utils.Joystick
             base.Start();
             RectTransform trans = transform as RectTransform;
 
-            RectTransform trans1 = m_stick.transform as RectTransform; 
+            RectTransform stickTrans = m_stick.transform as RectTransform; 
                 
-            m_fSize = trans.sizeDelta.magnitude * 0.5f - trans1.sizeDelta.magnitude * 0.25f;
+            m_fSize = trans.sizeDelta.magnitude * 0.5f - stickTrans.sizeDelta.magnitude * 0.25f;
 
             if (!s_Values.ContainsKey(m_name))
             {
