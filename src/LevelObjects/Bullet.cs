@@ -236,7 +236,7 @@ namespace LevelObjects
 					
 					if(m_hitExplosionEffect != null)
 					{
-						ObjectInPool po = Factory.Instance.SpawnEffect(m_hitExplosionEffect,vPos + vDir, Quaternion.LookRotation(vDir),5f);
+						Factory.Instance.SpawnEffect(m_hitExplosionEffect,vPos + vDir, Quaternion.LookRotation(vDir),5f);
 					}
 				}
 				

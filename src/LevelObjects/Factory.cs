@@ -110,7 +110,7 @@ namespace LevelObjects
 				return null;
 			}
 			
-			InteractorView view = Instantiate(m_interactors[iInteratorId],parent.position,parent.rotation) as InteractorView;
+			InteractorView view = Instantiate(m_interactors[iInteratorId],parent.position,parent.rotation);
 			view.transform.parent = parent;
 
 			
@@ -141,7 +141,7 @@ namespace LevelObjects
 		{
 			ObjectInfo info = m_arName2Obj[strName];
 			
-			Transform tr = Instantiate(info.m_prefab,vPos,qRol) as Transform;
+			Transform tr = Instantiate(info.m_prefab,vPos,qRol);
 			
 			if(Core.Game.Instance.Rules != null)
 			{
@@ -228,7 +228,7 @@ namespace LevelObjects
 			}
 
 			
-			TankView view = Instantiate(v,parent.position,parent.rotation) as TankView;
+			TankView view = Instantiate(v,parent.position,parent.rotation);
 			view.transform.parent = parent;
 			view.transform.localPosition = Vector3.zero;
 			view.transform.localRotation = Quaternion.identity;

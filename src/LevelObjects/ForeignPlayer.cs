@@ -311,7 +311,7 @@ namespace LevelObjects
                 if (m_uiView != null)
                     m_uiView.gameObject.SetActive(false);
                 this.gameObject.SetActive(false);
-                Transform explode = Instantiate(m_view.m_deathEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation) as Transform;
+                Transform explode = Instantiate(m_view.m_deathEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation);
                 EntryPoint.AppEntry.DestroyGameObject(explode.gameObject, 10.0f);
             }
             if (newState == EItemStates.Normal && m_view != null)
@@ -321,7 +321,7 @@ namespace LevelObjects
                 if (m_uiView != null)
                     m_uiView.gameObject.SetActive(true);
                 UpdateHpView();
-                Transform shield = Instantiate(Factory.Instance.m_respShieldEffect, transform.position, transform.rotation) as Transform;
+                Transform shield = Instantiate(Factory.Instance.m_respShieldEffect, transform.position, transform.rotation);
                 shield.parent = transform;
                 EntryPoint.AppEntry.DestroyGameObject(shield.gameObject, 5.0f);
             }

@@ -29,7 +29,6 @@ namespace LevelObjects
         IEnumerator FillNewColor(Color c, bool bActive)
         {
             yield return null;
-            bool bCurrActive = bActive;
             float fStartTime = Time.time;
             Color start = RenderSettings.ambientGroundColor;
             while (true)

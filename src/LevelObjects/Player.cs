@@ -129,7 +129,7 @@ namespace LevelObjects
 				{
 					EntryPoint.AppEntry.DestroyGameObject(m_playerLaser.gameObject);
 				}
-				m_playerLaser = Object.Instantiate(m_laserPrefab) as Transform;
+				m_playerLaser = Object.Instantiate(m_laserPrefab);
 				m_playerLaser.parent = m_view.m_cannon;
 				m_playerLaser.localPosition = Vector3.zero;	
 				m_playerLaser.localRotation = Quaternion.identity;
@@ -184,7 +184,7 @@ namespace LevelObjects
 				{
 					EntryPoint.AppEntry.DestroyGameObject(m_playerLaser.gameObject);
 				}
-				m_playerLaser = Object.Instantiate(m_laserPrefab) as Transform;
+				m_playerLaser = Object.Instantiate(m_laserPrefab);
 				m_playerLaser.parent = m_view.m_cannon;
 				m_playerLaser.localPosition = Vector3.zero;
 				m_playerLaser.localRotation = Quaternion.identity;
@@ -494,7 +494,7 @@ namespace LevelObjects
 			if (m_playerLaser != null)
 			{
 				RaycastHit hit;
-				if (Physics.Raycast(m_view.m_bulletSpawn.position, m_view.m_cannon.forward, out hit, 18, (int)m_playerLaserTraceMask))
+				if (Physics.Raycast(m_view.m_bulletSpawn.position, m_view.m_cannon.forward, out hit, 18, m_playerLaserTraceMask))
 				{
 					if (hit.distance > 5)
 					{

@@ -48,7 +48,7 @@ namespace UI
 		{
 			foreach(vehicle record in StaticDb.Instance.vehicle.Values)
 			{
-				VehicleListElement elem = Instantiate(m_elementPrefab) as VehicleListElement;
+				VehicleListElement elem = Instantiate(m_elementPrefab);
 				elem.transform.SetParent(m_content, false);
 				elem.Init(record, this);
 				elem.StartBtn.onClick.AddListener(() => Select(elem));

@@ -38,7 +38,7 @@ namespace Utils
 			ObjectInPool obj = GetFree(prefab.name);
 			if(obj == null)
 			{
-				obj = Object.Instantiate(prefab, vPos, qRot) as ObjectInPool;
+				obj = Object.Instantiate(prefab, vPos, qRot);
 				Pool[prefab.name].Add(obj);
 			}
 			obj.transform.parent = m_parent;
