@@ -154,13 +154,13 @@ namespace LevelObjects
 
 			if (name == "move_speed")
 			{
-				int? fMoveSpeed = Item.Property["move_speed"] as int?;
-				this.MoveSpeed = fMoveSpeed.Value;
+				int? iMoveSpeed = Item.Property["move_speed"] as int?;
+				this.MoveSpeed = iMoveSpeed.Value;
 			}
 			if (name == "damage_mult")
 			{
-				int? fDamageMult = Item.Property["damage_mult"] as int?;
-				this.DamageMult = fDamageMult.Value / 100.0f;
+				int? iDamageMult = Item.Property["damage_mult"] as int?;
+				this.DamageMult = iDamageMult.Value / 100.0f;
 			}
 
 		}
@@ -195,15 +195,15 @@ namespace LevelObjects
 			}
 			if (item.Property.ContainsKey("move_speed"))
 			{
-				int? fMoveSpeed = Item.Property["move_speed"] as int?;
-				if (fMoveSpeed != null)
-					this.MoveSpeed = fMoveSpeed.Value;
+				int? iMoveSpeed = Item.Property["move_speed"] as int?;
+				if (iMoveSpeed != null)
+					this.MoveSpeed = iMoveSpeed.Value;
 			}
 			if (item.Property.ContainsKey("damage_mult"))
 			{
-				int? fDamageMult = Item.Property["damage_mult"] as int?;
-				if (fDamageMult != null)
-					this.DamageMult = fDamageMult.Value / 100.0f;
+				int? iDamageMult = Item.Property["damage_mult"] as int?;
+				if (iDamageMult != null)
+					this.DamageMult = iDamageMult.Value / 100.0f;
 			}
 
 			UpdateHpView();
@@ -429,18 +429,18 @@ namespace LevelObjects
 				{
 					foreach (Material mat  in m_view.m_bodyRenderer.materials)
 					{
-						Vector2 fTexOffset = mat.GetTextureOffset("_MainTex");
+						Vector2 vTexOffset = mat.GetTextureOffset("_MainTex");
 
 						if (Vector3.Dot(m_vSpeed.normalized, m_view.transform.forward) > 0)
 						{
-							fTexOffset.y += fSpeedMagnitude * Time.deltaTime;
+							vTexOffset.y += fSpeedMagnitude * Time.deltaTime;
 						}
 						else
 						{
-							fTexOffset.y -= fSpeedMagnitude * Time.deltaTime;
+							vTexOffset.y -= fSpeedMagnitude * Time.deltaTime;
 						}
 
-						mat.SetTextureOffset("_MainTex", fTexOffset);
+						mat.SetTextureOffset("_MainTex", vTexOffset);
 					}
 				}
 
