@@ -444,12 +444,11 @@ namespace LevelObjects
 					}
 				}
 
-				if( fSpeedMagnitude > 0.1f && m_audio.clip != (m_view.m_audioMove != null ? m_view.m_audioMove : m_audioMove))
+				AudioClip moveClip = m_view.m_audioMove != null ? m_view.m_audioMove : m_audioMove;
+				if( fSpeedMagnitude > 0.1f && m_audio.clip != moveClip)
 				{
 					m_audio.Stop();
-					if(m_view.m_audioMove != null)
-						m_audio.clip = m_view.m_audioMove;
-					else m_audio.clip = m_audioMove;
+					m_audio.clip = moveClip;
 
 					m_audio.Play();
 				}
